@@ -91,6 +91,11 @@ namespace WindowsFormsApplication1
         #endregion
 
         /// <summary>
+        /// The TCP port on which the card server listens for the cards.
+        /// </summary>
+        private const int ServerPort = 8234;
+
+        /// <summary>
         /// This is the number of connected cards, refreshed by timer1. Card indices passed as mci
         /// run from 0 to this value minus 1.
         /// </summary>
@@ -187,7 +192,7 @@ namespace WindowsFormsApplication1
 
         private void Form1_Load(object sender, EventArgs e)
         {
-
+            Server_TCPOpen(ServerPort);
         }
 
         private void button1_Click(object sender, EventArgs e)
