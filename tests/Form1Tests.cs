@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using WindowsFormsApplication1;
 using Xunit;
 
 namespace WindowsFormsApplication1.Tests
@@ -45,26 +44,30 @@ namespace WindowsFormsApplication1.Tests
             return done();
         }
 
-        private static Process[] StartCards(Form form, int count)
+        /// <summary>
+        /// Shows Form1 with two stand-in card processes connected, runs test on it, then ends the cards.
+        /// </summary>
+        private static void WithTwoCards(Action<Form1> test)
         {
             string card = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs", "daqcard");
-            Process[] cards = new Process[count];
-            for (int i = 0; i < count; i++)
-                cards[i] = Process.Start(new ProcessStartInfo(card, "127.0.0.1 " + ServerPort) { UseShellExecute = false });
-            if (!PumpUntil(() => Text(form, "label1").StartsWith("已连接卡（" + count + "）")))
+            using (Form1 form = ShowForm())
             {
-                EndCards(cards);
-                Assert.Fail(Text(form, "label1"));
-            }
-            return cards;
-        }
-
-        private static void EndCards(Process[] cards)
-        {
-            foreach (Process card in cards)
-            {
-                card.Kill();
-                card.WaitForExit();
+                Process[] cards = new Process[2];
+                try
+                {
+                    for (int i = 0; i < cards.Length; i++)
+                        cards[i] = Process.Start(new ProcessStartInfo(card, "127.0.0.1 " + ServerPort) { UseShellExecute = false });
+                    Assert.True(PumpUntil(() => Text(form, "label1").StartsWith("已连接卡（2）")), Text(form, "label1"));
+                    test(form);
+                }
+                finally
+                {
+                    foreach (Process started in cards)
+                    {
+                        started.Kill();
+                        started.WaitForExit();
+                    }
+                }
             }
         }
 
@@ -82,84 +85,52 @@ namespace WindowsFormsApplication1.Tests
         [Fact]
         public void Timer1ShowsConnectedCardsAndReceivedBytes()
         {
-            using (Form1 form = ShowForm())
+            WithTwoCards(form =>
             {
-                Process[] cards = StartCards(form, 2);
-                try
+                using (TcpClient client = new TcpClient("127.0.0.1", ServerPort))
                 {
-                    using (TcpClient client = new TcpClient("127.0.0.1", ServerPort))
-                    {
-                        client.GetStream().Write(new byte[1000], 0, 1000);
-                        Assert.True(PumpUntil(() => Text(form, "label1").EndsWith("传输速度：1000字节每秒")), Text(form, "label1"));
-                    }
+                    client.GetStream().Write(new byte[1000], 0, 1000);
+                    Assert.True(PumpUntil(() => Text(form, "label1").EndsWith("传输速度：1000字节每秒")), Text(form, "label1"));
                 }
-                finally
-                {
-                    EndCards(cards);
-                }
-            }
+            });
         }
 
         [Fact]
         public void InitializeSetsUpEveryCard()
         {
-            using (Form1 form = ShowForm())
+            WithTwoCards(form =>
             {
-                Process[] cards = StartCards(form, 2);
-                try
-                {
-                    Click(form, "button3");
-                    Assert.Equal("DQA[01] Initialize successfully!", Text(form, "label2"));
-                    Assert.Equal("DAQ1:0", Text(form, "DAQ1"));
-                    Assert.Equal("DAQ2:0", Text(form, "DAQ2"));
-                }
-                finally
-                {
-                    EndCards(cards);
-                }
-            }
+                Click(form, "button3");
+                Assert.Equal("DQA[01] Initialize successfully!", Text(form, "label2"));
+                Assert.Equal("DAQ1:0", Text(form, "DAQ1"));
+                Assert.Equal("DAQ2:0", Text(form, "DAQ2"));
+            });
         }
 
         [Fact]
         public void StartCountsEveryCardsSamples()
         {
-            using (Form1 form = ShowForm())
+            WithTwoCards(form =>
             {
-                Process[] cards = StartCards(form, 2);
-                try
-                {
-                    Click(form, "button3");
-                    Click(form, "button1");
-                    Assert.True(PumpUntil(() => Text(form, "DAQ1") != "DAQ1:0" && Text(form, "DAQ2") != "DAQ2:0"));
-                    Assert.True(int.Parse(Text(form, "DAQ1").Substring(5)) > 0);
-                    Assert.True(int.Parse(Text(form, "DAQ2").Substring(5)) > 0);
-                }
-                finally
-                {
-                    EndCards(cards);
-                }
-            }
+                Click(form, "button3");
+                Click(form, "button1");
+                Assert.True(PumpUntil(() => Text(form, "DAQ1") != "DAQ1:0" && Text(form, "DAQ2") != "DAQ2:0"));
+                Assert.True(int.Parse(Text(form, "DAQ1").Substring(5)) > 0);
+                Assert.True(int.Parse(Text(form, "DAQ2").Substring(5)) > 0);
+            });
         }
 
         [Fact]
         public void StopEndsSamplingOnEveryCard()
         {
-            using (Form1 form = ShowForm())
+            WithTwoCards(form =>
             {
-                Process[] cards = StartCards(form, 2);
-                try
-                {
-                    Click(form, "button1");
-                    Click(form, "button2");
-                    Assert.Equal("DQA[01] had been stop!", Text(form, "label2"));
-                    Assert.Equal("DAQ1 stop!", Text(form, "DAQ1"));
-                    Assert.Equal("DAQ2 stop!", Text(form, "DAQ2"));
-                }
-                finally
-                {
-                    EndCards(cards);
-                }
-            }
+                Click(form, "button1");
+                Click(form, "button2");
+                Assert.Equal("DQA[01] had been stop!", Text(form, "label2"));
+                Assert.Equal("DAQ1 stop!", Text(form, "DAQ1"));
+                Assert.Equal("DAQ2 stop!", Text(form, "DAQ2"));
+            });
         }
 
         [Fact]
