@@ -141,8 +141,8 @@ namespace WindowsFormsApplication1
             if (ConenctedCardNum > 0)
             {
                 label2.Text = "Start to Setup!";
-                // Both polling timers are switched off before the cards are configured. This
-                // method does not turn either of them back on.
+                // Both polling timers are switched off while the cards are configured. Only timer1
+                // is turned back on afterwards.
                 timer1.Enabled = false;
                 timer2.Enabled = false;
                 for (i = 0; i < ConenctedCardNum; i++)
@@ -187,6 +187,7 @@ namespace WindowsFormsApplication1
                     // Pauses about 1 ms between successive cards.
                     System.Threading.Thread.Sleep(1);
                 }
+                timer1.Enabled = true;
             }
         }
 
@@ -245,6 +246,7 @@ namespace WindowsFormsApplication1
                 // Polling is enabled even if the loop above broke early, so any cards that did
                 // start are still read.
                 timer2.Enabled = true;
+                timer1.Enabled = true;
             }
         }
 

@@ -104,6 +104,8 @@ namespace WindowsFormsApplication1.Tests
                 Assert.Equal("DQA[01] Initialize successfully!", Text(form, "label2"));
                 Assert.Equal("DAQ1:0", Text(form, "DAQ1"));
                 Assert.Equal("DAQ2:0", Text(form, "DAQ2"));
+                using (new TcpClient("127.0.0.1", ServerPort))
+                    Assert.True(PumpUntil(() => Text(form, "label1").StartsWith("已连接卡（3）")), Text(form, "label1"));
             });
         }
 
@@ -114,9 +116,11 @@ namespace WindowsFormsApplication1.Tests
             {
                 Click(form, "button3");
                 Click(form, "button1");
+                string rate = Text(form, "label1");
                 Assert.True(PumpUntil(() => Text(form, "DAQ1") != "DAQ1:0" && Text(form, "DAQ2") != "DAQ2:0"));
                 Assert.True(int.Parse(Text(form, "DAQ1").Substring(5)) > 0);
                 Assert.True(int.Parse(Text(form, "DAQ2").Substring(5)) > 0);
+                Assert.True(PumpUntil(() => Text(form, "label1") != rate), Text(form, "label1"));
             });
         }
 
