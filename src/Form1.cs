@@ -83,7 +83,7 @@ namespace WindowsFormsApplication1
         /// enough before the call.
         /// </summary>
         [DllImport("VK70xNMC_DAQ2.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int Server_Get_ConnectedClientHandle(int mci, ref int ihadble, byte[] ipadr);
+        public static extern int Server_Get_ConnectedClientHandle(int mci, ref int ihandle, byte[] ipadr);
 
         [DllImport("VK70xNMC_DAQ2.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern int Server_Get_RxTotoalBytes(ref int totalbytesnum, int clrflag);
@@ -99,7 +99,7 @@ namespace WindowsFormsApplication1
         /// This is the number of connected cards, refreshed by timer1. Card indices passed as mci
         /// run from 0 to this value minus 1.
         /// </summary>
-        private int ConenctedCardNum;
+        private int ConnectedCardNum;
 
         /// <summary>
         /// These are running sample totals for cards 0 to 4. Initialize and Start reset them, and
@@ -119,7 +119,7 @@ namespace WindowsFormsApplication1
             timer2.Interval = 10;
             timer2.Enabled = false;
 
-            ConenctedCardNum = 0;
+            ConnectedCardNum = 0;
             DAQ1SampleNum = 0;
             DAQ2SampleNum = 0;
             DAQ3SampleNum = 0;
@@ -138,14 +138,14 @@ namespace WindowsFormsApplication1
         private void button3_Click(object sender, EventArgs e)
         {
             int i, doret;
-            if (ConenctedCardNum > 0)
+            if (ConnectedCardNum > 0)
             {
                 label2.Text = "Start to Setup!";
                 // Both polling timers are switched off while the cards are configured. Only timer1
                 // is turned back on afterwards.
                 timer1.Enabled = false;
                 timer2.Enabled = false;
-                for (i = 0; i < ConenctedCardNum; i++)
+                for (i = 0; i < ConnectedCardNum; i++)
                 {
                     // Every card gets the same settings: 4.0 as refvol, 24 as bitmode, 1000 as sr,
                     // and 0 for all four volrg arguments.
@@ -199,12 +199,12 @@ namespace WindowsFormsApplication1
         private void button1_Click(object sender, EventArgs e)
         {
             int i, doret;
-            if (ConenctedCardNum > 0)
+            if (ConnectedCardNum > 0)
             {
                 label2.Text = "Start to Setup!";
                 timer1.Enabled = false;
                 timer2.Enabled = false;
-                for (i = 0; i < ConenctedCardNum; i++)
+                for (i = 0; i < ConnectedCardNum; i++)
                 {
                     // Cards are started in index order and the loop stops at the first failure.
                     // Cards already started stay running.
@@ -253,9 +253,9 @@ namespace WindowsFormsApplication1
         private void button2_Click(object sender, EventArgs e)
         {
             int i, doret;
-            if (ConenctedCardNum > 0)
+            if (ConnectedCardNum > 0)
             {
-                for (i = 0; i < ConenctedCardNum; i++)
+                for (i = 0; i < ConnectedCardNum; i++)
                 {
                     // Unlike initialise and start, a failure here does not stop the loop. Every
                     // card gets a stop request, and label2 shows only the last card's result.
@@ -291,7 +291,7 @@ namespace WindowsFormsApplication1
             // count is kept, and the Start, Stop and Initialize loops keep using it.
             if (doret >= 0)
             {
-                ConenctedCardNum = cardnum;
+                ConnectedCardNum = cardnum;
                 // The clear flag of 1 resets the byte total after each read. With the 1000 ms
                 // timer1 interval, each reading is therefore the bytes received in the last
                 // second, which the label shows as a rate.
@@ -307,9 +307,9 @@ namespace WindowsFormsApplication1
             // fits with room to spare. A new buffer is allocated on every 10 ms tick, and its
             // contents are never read; only the returned count is used.
             double[] rbuffer = new double[4 * 3000];
-            if (ConenctedCardNum > 0)
+            if (ConnectedCardNum > 0)
             {
-                for (int i = 0; i < ConenctedCardNum; i++)
+                for (int i = 0; i < ConnectedCardNum; i++)
                 {
                     // A positive return is taken as the number of samples read and added to that
                     // card's running total. Zero or a negative result leaves the total unchanged.
