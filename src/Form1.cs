@@ -285,7 +285,6 @@ namespace WindowsFormsApplication1
         {
             int doret;
             int cardnum = 0, tbcounts = 0;
-            doret = 0;
             doret = Server_Get_ConnectedClientNumbers(ref cardnum);
             // The card count is replaced only when the query succeeds. On failure the last known
             // count is kept, and the Start, Stop and Initialize loops keep using it.
